@@ -29,6 +29,14 @@ namespace ZalviDor.BattleCore
         [DllImport("BattleCore", EntryPoint = "BattleCoreGameInfoInterface_getWinnerPlayerNo")]
         public static extern int GetWinnerPlayerNo();
 
+        [Serializable]
+        public struct GamePlayLog
+        {
+            public float battle_time;
+            public int round_no;
+            public int winner_player_no;
+        }
+
         [DllImport("BattleCore", EntryPoint = "BattleCoreGameInfoInterface_getGamePlayLog")]
         public static extern void GetGamePlayLog(out GamePlayLog log);
 
@@ -44,16 +52,16 @@ namespace ZalviDor.BattleCore
         /// it filled; allocate the char array before calling.
         /// </summary>
         [DllImport("BattleCore", EntryPoint = "BattleCoreGameInfoInterface_GLES_GetVendor")]
-        public static extern int GLES_GetVendor(char[] buffer, int buffer_size);
+        public static extern int GLES_GetVendor([Out] char[] buffer, int buffer_size);
 
         [DllImport("BattleCore", EntryPoint = "BattleCoreGameInfoInterface_GLES_GetRenderer")]
-        public static extern int GLES_GetRenderer(char[] buffer, int buffer_size);
+        public static extern int GLES_GetRenderer([Out] char[] buffer, int buffer_size);
 
         [DllImport("BattleCore", EntryPoint = "BattleCoreGameInfoInterface_GLES_GetVersion")]
-        public static extern int GLES_GetVersion(char[] buffer, int buffer_size);
+        public static extern int GLES_GetVersion([Out] char[] buffer, int buffer_size);
 
         [DllImport("BattleCore", EntryPoint = "BattleCoreGameInfoInterface_GLES_GetExtensions")]
-        public static extern int GLES_GetExtensions(char[] buffer, int buffer_size);
+        public static extern int GLES_GetExtensions([Out] char[] buffer, int buffer_size);
 
         [DllImport("BattleCore", EntryPoint = "BattleCoreGameInfoInterface_Bluetooth_SetDelayFrame")]
         public static extern void Bluetooth_SetDelayFrame(int value);
